@@ -61,6 +61,7 @@ namespace KEd3relaBD
             // rebuild the channel later.
             KactusDiscovery.ServiceWrapper<IKEd3relaWCF> channel1 = new ServiceWrapper<IKEd3relaWCF>(valueA, valueB);
             com = channel1.Channel;
+            ((IClientChannel)com).Faulted += OnChannelFaulted;
 
         }
         #endregion
