@@ -33,15 +33,16 @@ namespace KEd3relaBD
         private void InicializaServer()
         {
             // Set_Appserver builds a new channel from the stored endpoint values, so it replaces
-            // the faulted one in com; the old channel is neither closed nor aborted here.
+            // the faulted one in com; the old channel is aborted first to release it.
+            ((IClientChannel)com).Abort();
             Set_Appserver(g_valueA, g_valueB);
             // Login replays the last payload stored in g_data_in by ProgramLogin, so reconnection
             // only works after one ProgramLogin call; a result of 1 means the service rejected the
-            // login.
+            // login or could not be reached.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
-                // The retrying caller gets this instead of its own result, carrying the text the
-                // service returned in g_Txterror.
+                // The retrying caller gets this instead of its own result, carrying the error text
+                // in g_Txterror.
                 throw new COMException(g_Txterror);
             }
         }
@@ -365,17 +366,17 @@ namespace KEd3relaBD
             }
             catch (CommunicationException comex)
             {
-                // On a connection failure or timeout this returns 0 with the error text and 0 as
-                // the output, not 1, so InicializaServer does not treat it as a rejected login.
+                // On a connection failure or timeout this returns 1 with the error text and 0 as
+                // the output, so InicializaServer treats it as a failed login.
                 p_data_out = 0;
                 p_txtError = comex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException timeex)
             {
                 p_data_out = 0;
                 p_txtError = timeex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception myEx)
             {
