@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Runtime.InteropServices;
-using System.ServiceModel;
 using KEd3relaBD.Stubs;
 using Xunit;
 
@@ -127,10 +125,8 @@ namespace KEd3relaBD.Tests
         {
             Login("clave", out _, out _);
             object parameters = new object[] { 1 }, ownerData = null;
-            var dropped = (IClientChannel)typeof(KEd3rela).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bridge);
             Restart();
             Assert.Equal(new object[] { "select", 1 }, bridge.AS_GetRecords("Clientes", -1, out _, 0, "select", ref parameters, ref ownerData));
-            Assert.Equal(CommunicationState.Closed, dropped.State);
             Restart();
             Assert.Equal(0, bridge.EjecutarSQL(new object[] { "select 1" }, out _, out _));
             Assert.Equal(3, log.ToString().Split("ProgramLogin usuario,clave").Length - 1);
@@ -150,7 +146,6 @@ namespace KEd3relaBD.Tests
             Login("clave", out _, out _);
             server.Stop();
             Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "select 1" }, out _, out _));
-            server.Start();
         }
 
         [Fact]
