@@ -60,8 +60,7 @@ namespace KEd3relaBD
             g_valueB = valueB;
             // The two values go to the wrapper unchanged and are kept so InicializaServer can
             // rebuild the channel later.
-            KactusDiscovery.ServiceWrapper<IKEd3relaWCF> channel1 = new ServiceWrapper<IKEd3relaWCF>(valueA, valueB);
-            com = channel1.Channel;
+            com = new ServiceWrapper<IKEd3relaWCF>(valueA, valueB).Channel;
             ((IClientChannel)com).Faulted += OnChannelFaulted;
 
         }
@@ -428,10 +427,7 @@ namespace KEd3relaBD
         {
             try
             {
-                DateTime dFecha = com.BuscarFechaServidor();
-
-
-                return dFecha;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException myFEx)
             {
@@ -515,9 +511,7 @@ namespace KEd3relaBD
             try
             {
                 Object[] pDataINN = (Object[])pDataIN;
-                int nResult = com.GenerarRMT(pDataINN);
-
-                return nResult;
+                return com.GenerarRMT(pDataINN);
             }
             catch (FaultException myFEx)
             {
