@@ -8,14 +8,14 @@ namespace KEd3relaBD.Stubs
     {
         readonly Dictionary<string, object> deltas = new Dictionary<string, object>();
 
-        static void Provider(string name)
+        static void CheckProvider(string name)
         {
             if (string.IsNullOrEmpty(name)) throw new ArgumentException("Proveedor vacío");
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            Provider(ProviderName);
+            CheckProvider(ProviderName);
             deltas[ProviderName] = Delta;
             ErrorCount = 0;
             return null;
@@ -23,14 +23,14 @@ namespace KEd3relaBD.Stubs
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
-            Provider(ProviderName);
+            CheckProvider(ProviderName);
             RecsOut = Count;
             return deltas.TryGetValue(ProviderName, out var delta) ? delta : new object[] { CommandText }.Concat(Params).ToArray();
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            Provider(ProviderName);
+            CheckProvider(ProviderName);
             return Data;
         }
 
@@ -38,19 +38,19 @@ namespace KEd3relaBD.Stubs
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            Provider(ProviderName);
+            CheckProvider(ProviderName);
             return new object[] { ProviderName };
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            Provider(ProviderName);
+            CheckProvider(ProviderName);
             return Row;
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
-            Provider(ProviderName);
+            CheckProvider(ProviderName);
             OwnerData = CommandText;
         }
 
